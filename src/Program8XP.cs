@@ -36,7 +36,7 @@ namespace TIFile
 
         public static void SaveASCIIProgram(bool Protected, string Data, string ProgName, string File)
         {
-
+            Save8XP(Protected, TIFile.StringToBytes(Data), ProgName, File);
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace TIFile
             AllBytes = new List<byte>();
 
             //Length of the prgm y=
-            int LengthOfProgram = Data.Length - 1;
+            int LengthOfProgram = Data.Length;
 
             ProgName = ProgName.ToUpper();
             //Cut off at max 8 characters long
@@ -128,7 +128,7 @@ namespace TIFile
         private static byte[] GetChecksum()
         {
             short Sum = 0;
-            for (int i = 36; i < AllBytes.Count; i++)
+            for (int i = 55; i < AllBytes.Count; i++)
                 Sum += AllBytes[i];
 
             return BitConverter.GetBytes(Sum);

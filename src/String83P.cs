@@ -12,6 +12,7 @@ namespace TIFile
             Name[1] = TokenHex.GetValueInBytes(Tokens.Str0)[1];
 
             TIFile OutputFile = new TIFile(File, FileType.String, Name);
+            OutputFile.Write(BitConverter.GetBytes((short)String.Length));
             OutputFile.Write(TIFile.StringToBytes(String));
             OutputFile.Close(false);
         }

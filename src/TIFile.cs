@@ -37,17 +37,18 @@ namespace TIFile
 
             _Write(Header, 0, Header.Length);
             _Write(Comment, 0, Comment.Length);
-            _WriteByte(0x0b); 
         }
 
         public void Close(bool Archive)
         {
             _Write(BitConverter.GetBytes((short)(Data.Count + 17)), 0, BitConverter.GetBytes((short)(Data.Count + 17)).Length);
+            _Write(new byte[] { 0x0D, 0x00 }, 0, 2);
             _Write(BitConverter.GetBytes((short)(Data.Count)), 0, BitConverter.GetBytes((short)(Data.Count)).Length);
             _WriteByte(GetAssociatedID(FileType));
             _Write(VariableName, 0, VariableName.Length);
             _WriteByte(0x00);
-            _WriteByte((Archive) ? (byte)0x00 : HexToByte("80")); //0x80 sets whether archieved or not
+            _WriteByte((Archive) ? HexToByte("80") : (byte)0x00); //0x80 sets whether archieved or not
+            _Write(BitConverter.GetBytes((short)(Data.Count)), 0, BitConverter.GetBytes((short)(Data.Count)).Length);
             _Write(Data.ToArray(), 0, Data.ToArray().Length);
 
             writer.BaseStream.Write(GetChecksum(), 0, GetChecksum().Length);
@@ -122,7 +123,7 @@ namespace TIFile
         private byte[] GetChecksum()
         {
             short Sum = 0;
-            for (int i = 36; i < AllBytes.Count; i++)
+            for (int i = 55; i < AllBytes.Count; i++)
                 Sum += AllBytes[i];
 
             return BitConverter.GetBytes(Sum);
