@@ -17,7 +17,7 @@ namespace TIFile
             byte[] Read = new byte[Picture.Length];
             Picture.Position = 74; //Data is at 74
             List<byte> Bits = new List<byte>();
-            for (int i = 1; i < 765 - 9; i++)
+            for (int i = 0; i < 765 - 9; i++)
                 Bits.Add(Reverse((byte)Picture.ReadByte()));
 
             BitArray Data = new BitArray(Bits.ToArray());
@@ -43,7 +43,7 @@ namespace TIFile
             byte[] Read = new byte[Picture.Length];
             Picture.Position = 74; //Data is at 74
             List<byte> Bits = new List<byte>();
-            for (int i = 1; i < 765 - 9; i++)
+            for (int i = 0; i < 765 - 9; i++)
                 Bits.Add(Reverse((byte)Picture.ReadByte()));
 
             BitArray Data = new BitArray(Bits.ToArray());
@@ -98,7 +98,7 @@ namespace TIFile
             byte[] Read= new byte[Picture.Length];
             Picture.Position = 74; //Data is at 74
             List<byte> Bits = new List<byte>();
-            for (int i = 1; i < 756; i++)
+            for (int i = 0; i < 756; i++)
                 Bits.Add(Reverse((byte)Picture.ReadByte()));
 
             return Bits.ToArray();

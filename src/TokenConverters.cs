@@ -4,8 +4,9 @@ namespace TIFile
     {
         public byte[] TokenToBytes(Tokens Token)
         {
-
-            return new byte[8];
+            byte[] Name = new byte[8];
+            TokenHex.GetValueInBytes(Token).CopyTo(Name, 0);
+            return Name;
         }
     }
 }

@@ -44,7 +44,7 @@ namespace TIFile
         }
         public static string GetValue(Tokens Token)
         {
-            return "AA09";
+            return ((TokenHex)typeof(Tokens).GetField(Token.ToString()).GetCustomAttributes(typeof(TokenHex), false)[0]).Hex;
         }
 
         public static byte[] GetValueInBytes(Tokens Token)

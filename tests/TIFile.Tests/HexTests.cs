@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 namespace TIFile.Tests
@@ -14,6 +15,13 @@ namespace TIFile.Tests
             Assert.Equal(Bytes, TIFile.HexToBytes(Program8XP.BytesToHex(Bytes)));
             Assert.Equal(0xBB, TIFile.HexToByte("BB"));
             Assert.Equal(0xBB, Program8XP.HexToByte("bb"));
+        }
+
+        [Fact]
+        public void GivesEachTokensOwnBytes()
+        {
+            foreach (Tokens Token in Enum.GetValues(typeof(Tokens)))
+                Assert.Equal(new byte[] { 0xAA, (byte)(((int)Token + 9) % 10), 0, 0, 0, 0, 0, 0 }, new TokenConverters().TokenToBytes(Token));
         }
     }
 }
