@@ -21,7 +21,7 @@ namespace TIFile
 
         public static string GetDirectoryFromFile(string File)
         {
-            return File.Remove(File.LastIndexOf("\\") + 1);
+            return File.Remove(File.LastIndexOf(Path.DirectorySeparatorChar) + 1);
         }
     }
 }

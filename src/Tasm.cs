@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 
 namespace TIFile
 {
@@ -18,7 +19,7 @@ namespace TIFile
 
         public static List<TasmError> CompileZ80(string File, string OutputFile)
         {
-            string Tasm = Helpers.GetDirectoryFromFile(File) + "\\Tasm.exe";
+            string Tasm = Helpers.GetDirectoryFromFile(File) + "Tasm.exe";
 
             CopyLocal(Helpers.GetDirectoryFromFile(File));
 
@@ -39,6 +40,8 @@ namespace TIFile
         private static List<TasmError> GetErrorsFromOutput(string Output)
         {
             List<TasmError> Return = new List<TasmError>();
+            foreach (Match Error in Regex.Matches(Output, @" line (\d+): (.*?)\r?$", RegexOptions.Multiline))
+                Return.Add(new TasmError(Error.Groups[2].Value, int.Parse(Error.Groups[1].Value), 0));
 
             return Return;
         }

@@ -31,7 +31,7 @@ namespace TIFile
             UsedTi83P = UseTI83plus;
             Helpers.CopyFileFromAssembly("TASM80.tab", CompileDirectory + "TASM80.TAB");
 
-            Process Tasm = Process.Start("Tasm.exe", "-b -80 \"" + AssemblyFile.Substring(AssemblyFile.LastIndexOf("\\") + 1) + "\" \"" + Output + "\"");
+            Process Tasm = Process.Start("Tasm.exe", "-b -80 \"" + AssemblyFile.Substring(AssemblyFile.LastIndexOf(Path.DirectorySeparatorChar) + 1) + "\" \"" + Output + "\"");
 
             Tasm.EnableRaisingEvents = true;
             Tasm.Exited += new EventHandler(Tasm_Exited);
@@ -46,7 +46,7 @@ namespace TIFile
 
             if (UsedTi83P)
                 File.Delete(CompileDirectory + "ti83plus.inc");
-            File.Delete(CompileDirectory + "TASM80.tab");
+            File.Delete(CompileDirectory + "TASM80.TAB");
             DoneCompiling = true;
         }
 

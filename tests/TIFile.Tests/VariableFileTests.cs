@@ -13,7 +13,7 @@ namespace TIFile.Tests
     {
         static readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 
-        static byte[] ReadVariable(string File, byte Type, string Name, byte Flag)
+        internal static byte[] ReadVariable(string File, byte Type, string Name, byte Flag)
         {
             byte[] Bytes = System.IO.File.ReadAllBytes(Path.Combine(Folder, File));
             int Length = BitConverter.ToUInt16(Bytes, 57);
