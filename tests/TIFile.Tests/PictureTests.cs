@@ -2,18 +2,17 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace TIFile.Tests
 {
     public class PictureTests
     {
-        static readonly byte[] Picture = new byte[756];
+        static readonly byte[] Picture = Enumerable.Range(0, 756).Select(i => (byte)(i * 7 | 1)).ToArray();
 
         static MemoryStream WritePicture()
         {
-            for (int i = 0; i < Picture.Length; i++)
-                Picture[i] = (byte)(i * 7 | 1);
             string File = Path.GetTempFileName();
             TIFile Output = new TIFile(File, FileType.Picture, new byte[] { 0x60, 0, 0, 0, 0, 0, 0, 0 });
             Output.Write(BitConverter.GetBytes((short)Picture.Length));
@@ -30,8 +29,9 @@ namespace TIFile.Tests
         [Fact]
         public void ReadsEveryPixelAtAnySize()
         {
-            Bitmap Plain = Picture8X.ToBitmap(WritePicture());
-            Bitmap Scaled = Picture8X.ToBitmap(WritePicture(), 3);
+            MemoryStream File = WritePicture();
+            Bitmap Plain = Picture8X.ToBitmap(File);
+            Bitmap Scaled = Picture8X.ToBitmap(File, 3);
             Assert.Equal(new Size(288, 192), Scaled.Size);
             for (int y = 0; y < 63; y++)
                 for (int x = 0; x < 96; x++)
