@@ -19,8 +19,6 @@ namespace Example
                 foreach (TasmError Error in Tasm.CompileZ80(Source, Path.ChangeExtension(Output, ".bin")))
                     Console.WriteLine("line " + Error.Line + ": " + Error.Name);
 
-                //z80.Build starts Tasm.exe from the current directory
-                Directory.SetCurrentDirectory(Path.GetDirectoryName(Source));
                 z80.BuildTo8xp(Source, Output, args[1]);
             }
             else if (args.Length == 2)

@@ -149,8 +149,8 @@ namespace TIFile
         {
             byte[] Ret = new byte[Str.Length];
             int i = 0;
-            string Abc = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-            string Hex = "4142434445464748494a4b4c4d4e4f505152535455565758595a";
+            string Abc = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
+            string Hex = "4142434445464748494a4b4c4d4e4f505152535455565758595a30313233343536373839";
             foreach (char C in Str)
             {
                 Ret[i] = HexToByte(Hex.Substring(Abc.IndexOf(C.ToString()) * 2, 2));

@@ -31,10 +31,10 @@ namespace TIFile
             UsedTi83P = UseTI83plus;
             Helpers.CopyFileFromAssembly("TASM80.tab", CompileDirectory + "TASM80.TAB");
 
-            Process Tasm = Process.Start("Tasm.exe", "-b -80 \"" + AssemblyFile.Substring(AssemblyFile.LastIndexOf(Path.DirectorySeparatorChar) + 1) + "\" \"" + Output + "\"");
+            Process Tasm = Process.Start(CompileDirectory + "Tasm.exe", "-b -80 \"" + AssemblyFile + "\" \"" + Output + "\"");
 
-            Tasm.EnableRaisingEvents = true;
             Tasm.Exited += new EventHandler(Tasm_Exited);
+            Tasm.EnableRaisingEvents = true;
 
             while (!DoneCompiling) { } //wait for the process to finish.
         }
@@ -52,6 +52,7 @@ namespace TIFile
 
         public static void BuildTo8xp(string AssemblyFile, string Output, string ProgName)
         {
+            File.Delete("AsmOutput.bin");
             Build(AssemblyFile, "AsmOutput.bin", true);
             Program8XP.ConvertBinTo8XP("AsmOutput.bin", ProgName, Output);
         }

@@ -30,8 +30,14 @@ namespace TIFile.Tests
         [Fact]
         public void BuildsProgram()
         {
-            z80.BuildTo8xp(WriteSource(Source), Path.GetFullPath("prog.8xp"), "prog");
+            string SourceFile = WriteSource(Source);
+            Directory.SetCurrentDirectory(Directory.CreateDirectory("out").FullName);
+            z80.BuildTo8xp(SourceFile, Path.GetFullPath("prog.8xp"), "prog");
             Assert.Equal(new byte[] { (byte)Code.Length, 0 }.Concat(Code), VariableFileTests.ReadVariable(Path.GetFullPath("prog.8xp"), 6, "PROG", 0));
+
+            //a failed assembly gives no program, not the last one built
+            File.WriteAllText(SourceFile, Source.Replace("ld hl,Msg", "ld hl,Nowhere"));
+            Assert.Throws<FileNotFoundException>(() => z80.BuildTo8xp(SourceFile, Path.GetFullPath("prog.8xp"), "prog"));
         }
 
         [Fact]

@@ -37,8 +37,8 @@ namespace TIFile.Tests
             Program8XP.ConvertBinTo8XP(Path.Combine(Folder, "hello.bin"), "hello", Path.Combine(Folder, "hello.8xp"));
             Assert.Equal(new byte[] { 3, 0, 0xBB, 0x6D, 0xC9 }, ReadVariable("hello.8xp", 6, "HELLO", 0));
 
-            Program8XP.Save8XP(false, new byte[] { 0xC9 }, "longername", Path.Combine(Folder, "open.8xp"));
-            Assert.Equal(new byte[] { 1, 0, 0xC9 }, ReadVariable("open.8xp", 5, "LONGERNA", 0));
+            Program8XP.Save8XP(false, new byte[] { 0xC9 }, "longer2name", Path.Combine(Folder, "open.8xp"));
+            Assert.Equal(new byte[] { 1, 0, 0xC9 }, ReadVariable("open.8xp", 5, "LONGER2N", 0));
         }
 
         [Fact]
