@@ -10,7 +10,7 @@ namespace TIFile.Tests
         static readonly byte[] Code = { 0xBB, 0x6D, 0xEF, 0x40, 0x45, 0x21, 0x9F, 0x9D, 0xEF, 0x0A, 0x45, 0xC9, (byte)'H', (byte)'i', 0 };
 
         /// <summary>
-        /// Writes the source into a new folder, which becomes the current directory as z80.Build needs
+        /// Writes the source into a new folder, which becomes the current directory
         /// </summary>
         static string WriteSource(string Text)
         {
