@@ -76,11 +76,11 @@ namespace TIFile
             //Data section length
             Write(BitConverter.GetBytes((short)(LengthOfProgram + 19)), 0, 2);
 
-            byte[] ferhad = new byte[2];
-            ferhad[0] = 13;
-            Write(ferhad, 0, 2);
+            byte[] VariableHeaderLength = new byte[2];
+            VariableHeaderLength[0] = 13;
+            Write(VariableHeaderLength, 0, 2);
 
-            //Variable header length
+            //Variable data length
             Write(BitConverter.GetBytes((short)(LengthOfProgram + 2)), 0, 2);
                                     
             //6 if Protected, 5 if not
