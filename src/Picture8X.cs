@@ -14,10 +14,9 @@ namespace TIFile
         public static Bitmap ToBitmap(Stream Picture)
         {
             Bitmap Ret = new Bitmap(96, 64);
-            byte[] Read = new byte[Picture.Length];
             Picture.Position = 74; //Data is at 74
             List<byte> Bits = new List<byte>();
-            for (int i = 0; i < 765 - 9; i++)
+            for (int i = 0; i < 756; i++)
                 Bits.Add(Reverse((byte)Picture.ReadByte()));
 
             BitArray Data = new BitArray(Bits.ToArray());
@@ -40,10 +39,9 @@ namespace TIFile
         public static Bitmap ToBitmap(Stream Picture, int pixelSize)
         {
             Bitmap Ret = new Bitmap(96 * pixelSize, 64 * pixelSize);
-            byte[] Read = new byte[Picture.Length];
             Picture.Position = 74; //Data is at 74
             List<byte> Bits = new List<byte>();
-            for (int i = 0; i < 765 - 9; i++)
+            for (int i = 0; i < 756; i++)
                 Bits.Add(Reverse((byte)Picture.ReadByte()));
 
             BitArray Data = new BitArray(Bits.ToArray());
@@ -95,7 +93,6 @@ namespace TIFile
 
         public static byte[] GetData(Stream Picture)
         { 
-            byte[] Read= new byte[Picture.Length];
             Picture.Position = 74; //Data is at 74
             List<byte> Bits = new List<byte>();
             for (int i = 0; i < 756; i++)
