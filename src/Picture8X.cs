@@ -74,15 +74,12 @@ namespace TIFile
         private static byte Reverse(byte inByte)
         {
             byte outByte = 0;
-            byte mask = 0;
-            bool outbool;
+            byte mask = 0x80;
 
-            mask = 0x80;
-            while (BitConverter.ToInt32(new byte[] { mask, 0, 0, 0 }, 0) > 0)
+            while (mask > 0)
             {
                 outByte >>= 1;
-                outbool = (byte)(inByte & mask) != 0;
-                if (outbool)
+                if ((inByte & mask) != 0)
                     outByte |= 0x80;
 
                 mask >>= 1;
